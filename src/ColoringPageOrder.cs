@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ColoringPageOrder : MonoBehaviour {
+	
+	public static string[] sortedColoringPages = new string[]{"aFast-Cars_1"};
+}
