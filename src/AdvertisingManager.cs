@@ -59,6 +59,8 @@ public class AdvertisingManager : MonoBehaviour
 
     void Awake()
     {
+        ISN_Singleton<IOSInAppPurchaseManager>.instance.OnStoreKitInitComplete += OnStoreKitInitComplete;
+        ISN_Singleton<IOSInAppPurchaseManager>.instance.OnRestoreComplete += OnRestoreComplete;
         // Without a connection the ad and billing setup is skipped entirely, so the store is never
         // initialised in that session.
         if (PlayerPrefs.GetString("noads") == "yes" || Application.internetReachability == NetworkReachability.NotReachable)

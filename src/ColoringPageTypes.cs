@@ -1,0 +1,1 @@
+public enum ColoringPageTypes { CleanColoringPage, LoadedColoringPage, CleanClearPage, LoadedClearPage, CleanMysteryPage }

@@ -1,0 +1,1 @@
+public enum UndoAction { create, createfillobject, changecolor, move }
