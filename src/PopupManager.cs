@@ -177,13 +177,13 @@ public class PopupManager: MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Assumes a popup is open; with CurrentlyOpenPopup at none the lookup throws
-	/// KeyNotFoundException.
+	/// Closes the open popup, if one is open.
 	/// </summary>
 	public void CloseAllPopups()
 	{
 		RemovePromoFromAvailableList(PopupScreen.CurrentlyOpenPopup);
-		AllPopupScreens[PopupScreen.CurrentlyOpenPopup].Hide();
+		if (PopupScreen.CurrentlyOpenPopup != PopupType.none)
+			AllPopupScreens[PopupScreen.CurrentlyOpenPopup].Hide();
 		WindowManager.instance.CanvasToIndexPhase2();
 		if (appExitByBackButtonTried)
 			Application.Quit();

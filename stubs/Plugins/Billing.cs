@@ -2,6 +2,7 @@
 // unpaid. Billing connects; a purchase ends unsuccessful; nothing is owned; a restore finds
 // nothing. Only a test's own call to SetOwnedByTest marks a product owned.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,7 +14,6 @@ public class UM_BillingConnectionResult
 public class UM_PurchaseResult
 {
     public bool isSuccess;
-    public string productId;
 }
 
 public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
@@ -44,7 +44,7 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
     public void Purchase(string productId)
     {
         Debug.Log("Billing: purchase of " + productId + " not paid");
-        dispatch("on_purchase_flow_finished", new UM_PurchaseResult { isSuccess = false, productId = productId });
+        dispatch("on_purchase_flow_finished", new UM_PurchaseResult { isSuccess = false });
     }
 }
 
@@ -76,7 +76,6 @@ public class ISN_Result
 
 public class IOSProductTemplate
 {
-    public string id;
     public string localizedPrice;
 }
 
@@ -84,10 +83,17 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 {
     public Action<ISN_Result> OnStoreKitInitComplete;
     public Action<ISN_Result> OnRestoreComplete;
-    public List<IOSProductTemplate> products = new List<IOSProductTemplate> { new IOSProductTemplate { id = "noads", localizedPrice = "0.99" } };
+    public List<IOSProductTemplate> products = new List<IOSProductTemplate> { new IOSProductTemplate { localizedPrice = "0.99" } };
 
     public void restorePurchases()
     {
+        StartCoroutine(Restore());
+    }
+
+    /// <summary>The store answers a frame later, finding nothing to restore.</summary>
+    private IEnumerator Restore()
+    {
+        yield return null;
         OnRestoreComplete?.Invoke(new ISN_Result(false));
     }
 }

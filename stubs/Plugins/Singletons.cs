@@ -8,7 +8,6 @@ namespace UnionAssets.FLE
 {
     public class CEvent
     {
-        public string name;
         public object data;
     }
 
@@ -29,7 +28,7 @@ namespace UnionAssets.FLE
 
         public void dispatch(string eventName, object data)
         {
-            if (listeners.TryGetValue(eventName, out Action<CEvent> listener)) listener(new CEvent { name = eventName, data = data });
+            if (listeners.TryGetValue(eventName, out Action<CEvent> listener)) listener(new CEvent { data = data });
         }
     }
 }

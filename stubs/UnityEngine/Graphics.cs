@@ -15,7 +15,7 @@ namespace UnityEngine
         internal Color32[] pixels;
         public int width { get; private set; }
         public int height { get; private set; }
-        public TextureFormat format { get; private set; }
+        private TextureFormat format;
         public FilterMode filterMode = FilterMode.Bilinear;
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
@@ -126,7 +126,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
         /// <summary>The index of the sorting layer: Default, Drawing, Page, Stamps.</summary>
         public int sortingLayerID;
@@ -177,7 +176,7 @@ namespace UnityEngine
             float left = transform.position.x - unitsPerPixel * target.width / 2f;
             float bottom = transform.position.y - orthographicSize;
             IEnumerable<SpriteRenderer> visible = PlayerLoop.ActiveComponents(typeof(SpriteRenderer)).Cast<SpriteRenderer>()
-                .Where(r => r.enabled && r.sprite != null && (cullingMask & (1 << r.gameObject.layer)) != 0)
+                .Where(r => r.sprite != null && (cullingMask & (1 << r.gameObject.layer)) != 0)
                 .OrderBy(r => r.sortingLayerID).ThenBy(r => r.sortingOrder);
             foreach (SpriteRenderer r in visible) Draw(r, target, left, bottom, unitsPerPixel);
         }

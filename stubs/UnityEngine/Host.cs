@@ -14,7 +14,7 @@ namespace UnityEngine
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { English, Chinese, Russian }
     public enum TextAnchor { LowerCenter }
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
     public static class Screen
     {
@@ -52,7 +52,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
         /// <summary>The player's clock: each frame lasts a 30th of a second.</summary>
         public static float realtimeSinceStartup { get { return time; } }
     }

@@ -78,8 +78,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -204,7 +202,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } }
         internal override bool IsDestroyed { get { return destroyed || gameObject is null || gameObject.destroyed; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

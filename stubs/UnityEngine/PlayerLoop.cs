@@ -35,7 +35,6 @@ namespace UnityEngine
             booted = false;
             frame = 0;
             Time.time = 0f;
-            Time.deltaTime = FrameTime;
             Input.down = Input.held = Input.up = Input.escape = false;
             QuitRequested = false;
             RenderTexture.active = null;
