@@ -221,7 +221,7 @@ namespace UnityEngine
         /// <summary>Each change is printed: this is the UI that the stand-in shows.</summary>
         public void SetBool(string name, bool value)
         {
-            if (bools.TryGetValue(name, out bool old) && old == value) return;
+            if (GetBool(name) == value) return;
             bools[name] = value;
             Debug.Log("[" + gameObject.name + "] " + name + " = " + value);
         }

@@ -41,7 +41,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static int systemMemorySize { get; set; } = 2048;
+        public static int systemMemorySize { get; } = 2048;
     }
 
     public static class Debug
@@ -110,7 +110,7 @@ namespace UnityEngine
     /// </summary>
     public static class Resources
     {
-        public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        private static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static Object Load(string path)
         {

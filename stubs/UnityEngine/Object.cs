@@ -30,7 +30,7 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsDestroyed; }
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && IsDestroyed); }
         public override int GetHashCode() { return base.GetHashCode(); }
 
         public static Object Instantiate(Object original)
@@ -56,7 +56,7 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
-        public static Object FindObjectOfType(Type type)
+        private static Object FindObjectOfType(Type type)
         {
             return PlayerLoop.ActiveComponents(type).FirstOrDefault();
         }
