@@ -63,7 +63,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            List<Component> found = PlayerLoop.ActiveComponents(type).ToList();
+            List<Component> found = PlayerLoop.ActiveComponents(type);
             Array result = Array.CreateInstance(type, found.Count);
             for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
             return (Object[])result;

@@ -62,7 +62,7 @@ namespace UnityEngine
             foreach (Transform child in o.transform.children.ToList()) Awaken(child.gameObject);
         }
 
-        internal static IEnumerable<Component> ActiveComponents(Type type)
+        internal static List<Component> ActiveComponents(Type type)
         {
             return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).Where(type.IsInstanceOfType).ToList();
         }
@@ -124,7 +124,7 @@ namespace UnityEngine
         /// <summary>Sends a message, such as OnApplicationPause(true), to every active behaviour.</summary>
         public static void Send(string message, object argument)
         {
-            foreach (MonoBehaviour b in ActiveComponents(typeof(MonoBehaviour)).Cast<MonoBehaviour>().ToList()) Call(b, message, argument);
+            foreach (MonoBehaviour b in ActiveComponents(typeof(MonoBehaviour)).Cast<MonoBehaviour>()) Call(b, message, argument);
         }
 
         private static void Call(MonoBehaviour target, string method, params object[] args)
