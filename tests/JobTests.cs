@@ -59,8 +59,12 @@ public class JobTests
         using TestGame game = new TestGame();
         game.Run("frames 40", "click Canvas/Page Coloring.ShowClearCanvas");
         game.Run("down 50 200", "move 80 220", "move 120 230", "move 160 250", "up", "down 60 300", "up");
+        game.Run("down 60 60", "move 100 60", "move 140 60", "up");
         Assert.NotNull(GameObject.Find("Vector MyLineSolid-0"));
         Assert.NotNull(GameObject.Find("Vector MyLineSolid-1"));
+        Assert.Equal(Color.red, (Color)game.PixelOnScreen(80, 220));
+        Assert.Equal(Color.red, (Color)game.PixelOnScreen(60, 300));
+        Assert.NotEqual(Color.red, (Color)game.PixelOnScreen(100, 60));
         Assert.Equal(ColoringPageTypes.CleanClearPage, TestGame.Get<Coloring>().CurrentType);
     }
 
