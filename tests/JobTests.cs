@@ -142,13 +142,16 @@ public class JobTests
     [Fact]
     public void ShareWritesThePictureOfTheCanvas()
     {
-        using TestGame game = new TestGame();
+        // A share picture of odd width (235 pixels).
+        using TestGame game = new TestGame("--screen", "245x400");
         game.OpenFirstPage();
+        game.Run("click Drawer DrawerMain.SetColor ColorBar/blue", "down 120 260", "up");
         game.Run("click Managers PopupManager.ShowSaveSharePopup true", "click Managers SaveLoad.ShareOnNextFrame all", "frames 1");
         Assert.Contains("Share to all: Cool Drawing", game.Output);
         Texture2D shared = new Texture2D(1, 1, TextureFormat.RGB24, false);
         shared.LoadImage(File.ReadAllBytes(Path.Combine(game.Data, "share.png")));
-        Assert.Equal(230, shared.width);
+        Assert.Equal(235, shared.width);
+        Assert.Equal(Color.blue, (Color)shared.GetPixels32()[shared.height / 2 * shared.width + shared.width / 2]);
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
     }
 

@@ -59,15 +59,18 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>
+        /// Always with alpha (an RGB24 texture's pixels are written opaque): BigGustave then writes
+        /// 8-bit RGBA, as its palette rows come out a byte short at odd widths.
+        /// </summary>
         public byte[] EncodeToPNG()
         {
-            bool alpha = format == TextureFormat.RGBA32;
-            PngBuilder builder = PngBuilder.Create(width, height, alpha);
+            PngBuilder builder = PngBuilder.Create(width, height, true);
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
-                    Color32 c = pixels[y * width + x];
-                    builder.SetPixel(new Pixel(c.r, c.g, c.b, alpha ? c.a : (byte)255, false), x, height - 1 - y);
+                    Color32 c = Opaque(pixels[y * width + x]);
+                    builder.SetPixel(new Pixel(c.r, c.g, c.b, c.a, false), x, height - 1 - y);
                 }
             return builder.Save();
         }
