@@ -52,13 +52,14 @@ public class WindowManager : MonoBehaviour
         if (!Input.GetKeyDown(KeyCode.Escape))
             return;
 
-        if (!colorPagePicker.colorPagePicker.GetComponent<Animator>().GetBool("shown"))
-        {
-            CanvasToIndex();
-        }
-        else if (PopupScreen.CurrentlyOpenPopup != PopupType.none)
+        // An open popup closes first, over the page as over the index.
+        if (PopupScreen.CurrentlyOpenPopup != PopupType.none)
         {
             PopupManager.instance.CloseAllPopups();
+        }
+        else if (!colorPagePicker.colorPagePicker.GetComponent<Animator>().GetBool("shown"))
+        {
+            CanvasToIndex();
         }
         else
         {

@@ -162,6 +162,8 @@ public class JobTests
         game.OpenFirstPage();
         Animator index = GameObject.Find("IndexScreen").GetComponent<Animator>();
         Assert.True(GameObject.Find("Fill").GetComponent<Animator>().GetBool("up"));
+        game.Run("click Managers PopupManager.ShowClearPopup true", "key escape");
+        Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
         Assert.False(index.GetBool("shown"));
         game.Run("key escape");
         Assert.True(index.GetBool("shown"));
