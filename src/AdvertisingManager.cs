@@ -262,12 +262,13 @@ public class AdvertisingManager : MonoBehaviour
     }
 
     public void restorePurchases() {
+        // Only iOS starts a restore here, so only there is the waiting state shown; OnRestoreComplete
+        // ends it.
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
+            PopupManager.instance.WaitForIAPRestore(true);
             ISN_Singleton<IOSInAppPurchaseManager>.instance.restorePurchases();
         }
-        // The waiting state is shown on every platform, but only iOS starts a restore here.
-        PopupManager.instance.WaitForIAPRestore(true);
     }
 
     public void OnRestoreComplete(ISN_Result result) {

@@ -199,10 +199,12 @@ public class JobTests
         Assert.True(TestGame.Get<AdvertisingManager>().ShowAds);
         Assert.Equal("no", PlayerPrefs.GetString("noads"));
         game.OpenFirstPage();
-        game.Run("click Managers WindowManager.CanvasToIndex", "click IndexScreen ShowColorPagePicker.ShowPickerPage false",
-            "click Managers WindowManager.CanvasToIndex");
+        game.Run("click Managers WindowManager.CanvasToIndex");
         Assert.Contains("Ads: interstitial shown", game.Output);
         Assert.True(GameObject.Find("IndexScreen").GetComponent<Animator>().GetBool("shown"));
+        // Android starts no restore, so no wait is shown.
+        game.Run("click Managers AdvertisingManager.restorePurchases");
+        Assert.False(GameObject.Find("WaitForIAPRestore").GetComponent<Animator>().GetBool("Waiting"));
     }
 
     [Fact]

@@ -1,7 +1,9 @@
 // Stand-in for the mobile plug-ins' ads (interstitials and banner), local notifications, share
-// sheet and native message box. Loading an interstitial reports it loaded and showing one reports
-// it closed; notifications are kept in a list; shares write the picture into the data folder.
+// sheet and native message box. Loading an interstitial reports it loaded a frame later and
+// showing one reports it closed; notifications are kept in a list; shares write the picture into
+// the data folder.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -39,7 +41,14 @@ public static class GoogleMobileAd
 
     public static void addEventListener(string eventName, Action listener) { events.addEventListener(eventName, listener); }
 
-    public static void LoadInterstitialAd() { events.dispatch("on_interstitial_ad_loaded", null); }
+    /// <summary>The ad arrives a frame later, as from a real ad service.</summary>
+    public static void LoadInterstitialAd() { events.StartCoroutine(ReportLoaded()); }
+
+    private static IEnumerator ReportLoaded()
+    {
+        yield return null;
+        events.dispatch("on_interstitial_ad_loaded", null);
+    }
 
     public static void ShowInterstitialAd()
     {
