@@ -132,6 +132,8 @@ public class Coloring : MonoBehaviour
         {
             this.currentType = ColoringPageTypes.LoadedClearPage;
             drawerMain.ClearCanvas();
+            if (kleurplaatRenderer.sprite != null) Destroy(kleurplaatRenderer.sprite.texture);
+            Destroy(kleurplaatRenderer.sprite);
             kleurplaatRenderer.sprite = null;
 			drawerMain.SetFloodfillEnabled(false);
 			drawerMain.drawingEnabled = true;
@@ -195,6 +197,8 @@ public class Coloring : MonoBehaviour
         int offsetBottom = Mathf.RoundToInt((canvasRenderer.bounds.size.y - kleurplaatTexture.height * scaleFactor) / 2);
 
 		//Fill rendererwithtexture and apply size/location
+		// The old page's texture goes with its sprite, so loaded pages do not pile up in memory.
+		if (kleurplaatRenderer.sprite != null) Destroy(kleurplaatRenderer.sprite.texture);
 		Destroy(kleurplaatRenderer.sprite);
         // Pixels per unit is 1/scaleFactor, so the sprite's world size is the texture size times
         // scaleFactor.
@@ -266,6 +270,8 @@ public class Coloring : MonoBehaviour
     {
         this.Notifier.ScheduleNotifications();
         drawerMain.ClearCanvas();
+        if (kleurplaatRenderer.sprite != null) Destroy(kleurplaatRenderer.sprite.texture);
+        Destroy(kleurplaatRenderer.sprite);
         kleurplaatRenderer.sprite = null;
         drawerMain.SetFloodfillEnabled(false);     
         WindowManager.instance.ActivateDrawingToolButton("Line", false);  

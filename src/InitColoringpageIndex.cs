@@ -60,7 +60,7 @@ public class InitColoringpageIndex : MonoBehaviour {
 		int indexColoringpage = 0;
 
 		// Fills slots in the order of ColoringPageOrder. A name with no resource leaves a null
-		// slot, and the listing loop stops there.
+		// slot, which is closed up below so the listing loop does not stop there.
 		for(; indexColoringpage < ColoringPageOrder.sortedColoringPages.Length; indexColoringpage++) {
 			foreach(UnityEngine.Object obj in ColoringPages) {
 				if(obj.name == ColoringPageOrder.sortedColoringPages[indexColoringpage]) {
@@ -68,6 +68,8 @@ public class InitColoringpageIndex : MonoBehaviour {
 				}
 			}
 		}
+		SortedColoringPageResources = SortedColoringPageResources.Where(s => s != null).Concat(new Sprite[SortedColoringPageResources.Length]).Take(SortedColoringPageResources.Length).ToArray();
+		indexColoringpage = SortedColoringPageResources.Count(s => s != null);
 
 		// Unlisted sprites are appended after the ordered ones. The duplicate check only covers
 		// the slots below the current index.
@@ -175,6 +177,8 @@ public class InitColoringpageIndex : MonoBehaviour {
 	public void AdSavedThumb(string naam, string filenaam, bool clearPage) {
 		currentTexture = saveLoad.GetNewThumbTextureInstance(naam+"_total.png", clearPage);
 		currentSprite = Sprite.Create(currentTexture, new Rect(0, 0, currentTexture.width, currentTexture.height), new Vector2(0.5f, 0.5f));
+		// A thumbnail already listed under this name is replaced, so it leaves the panel.
+		if (ColoringThumbNails.ContainsKey(naam)) Destroy(ColoringThumbNails[naam]);
 		ColoringThumbNails[naam] = (GameObject)Instantiate(this.ClearColoringpagePrefab);
 
 		ColoringThumbNails[naam].transform.Find("ClearColoringpageImage").gameObject.GetComponent<Image>().sprite = currentSprite;

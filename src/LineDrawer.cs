@@ -32,8 +32,8 @@ public class LineDrawer : MonoBehaviour, IDrawer {
 	private int pointCounter = 0;
 	private int lineCounter = 0;
 	/// <summary>
-	/// Point buffers per stroke; each holds at most 800 points, so a very long stroke can run past
-	/// the end.
+	/// Point buffers per stroke; each holds at most 800 points, and a stroke takes no more points
+	/// once its buffer is full.
 	/// </summary>
 	private Vector3[][] linePoints;
 	private VectorLine[] myLine;
@@ -190,7 +190,7 @@ public class LineDrawer : MonoBehaviour, IDrawer {
 			linePoints[i][3] = new Vector3(30, 0, 0);
 			linePoints[i][4] = new Vector3(40, 0, 0);
 			
-		    myLine[lineCounter].Draw3D();
+		    myLine[i].Draw3D();
 		}
 		yield return 1;
 		
@@ -332,8 +332,9 @@ public class LineDrawer : MonoBehaviour, IDrawer {
 	public void DrawMove(Vector3 touchPosition) {
 		lineSegment = prevPoint - touchPosition;
 				
-		// Ignores moves shorter than 40% of the thickness, which keeps the point count down.
-		if(lineSegment.magnitude > (lineThickness * 0.4f)) {
+		// Ignores moves shorter than 40% of the thickness, which keeps the point count down, and
+		// moves that would not fit in the stroke's buffer (a bezier step takes two slots).
+		if(lineSegment.magnitude > (lineThickness * 0.4f) && pointCounter + 1 < linePoints[lineCounter].Length) {
 			
 			// first two Points: new movement!
 			if(pointCounter < 2) {

@@ -125,7 +125,7 @@ public class PopupManager: MonoBehaviour
 	{
 		try
 		{
-			AllPromoScreens[type].SetNoMore();
+			((PromoPopupScreen)AllPopupScreens[type]).SetNoMore();
 		}
 		catch {}
 	}
@@ -454,9 +454,9 @@ public class PopupManager: MonoBehaviour
 	/// </summary>
 	public void DoRate()
 	{
-		if (AllPromoScreens.ContainsKey(PopupType.Review))
+		if (AllPopupScreens.ContainsKey(PopupType.Review))
 		{
-			AllPromoScreens[PopupType.Review].DontAsk = true;
+			((PromoPopupScreen)AllPopupScreens[PopupType.Review]).DontAsk = true;
 		}
 		PlayerPrefs.SetInt("NumberRatingsDone", PlayerPrefs.GetInt("NumberRatingsDone") + 1);
 		Application.OpenURL(SettingsTheme.AppMarketUrl);

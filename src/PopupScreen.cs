@@ -42,8 +42,9 @@ public class PopupScreen : MonoBehaviour
 	{
 		popupAnimator.SetBool(TriggerName, false);
 		shown = false;	
-		// Clears the open-popup state even if another popup became current after this one.
-		currentlyOpenPopup = PopupType.none;
+		// Clears the open-popup state only if no other popup became current after this one.
+		if (currentlyOpenPopup == Type)
+			currentlyOpenPopup = PopupType.none;
 	}
 	
 }

@@ -45,7 +45,7 @@ public class PromoPopupScreen : PopupScreen
 		
 		// Loads the last-promo time once for all screens. A dismissed screen with nothing stored
 		// writes "now", which delays the next promo by the minimum gap.
-		if (PlayerPrefs.GetInt(Type.ToString()) == 1)
+		if (PlayerPrefs.GetInt(Type.ToString()) == 1 || PlayerPrefs.GetInt("SecondsLastPromo") > 0)
 		{ 
 			if (secondsLastPromo == 0 && PlayerPrefs.GetInt("SecondsLastPromo") > 0) {
 				secondsLastPromo = PlayerPrefs.GetInt("SecondsLastPromo");

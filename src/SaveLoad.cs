@@ -170,9 +170,9 @@ public class SaveLoad : MonoBehaviour {
 		}
 		else if (coloringPage.CurrentType ==  ColoringPageTypes.CleanClearPage) 
 		{
-			// The name has minute resolution, so two new clear pages started in the same minute
-			// get the same file names.
-			ColoringpageName = "coloring_" + System.DateTime.Now.ToString("yy_MM_dd_HH_mm");
+			// The name has second resolution, so new clear pages saved in the same minute keep
+			// files of their own.
+			ColoringpageName = "coloring_" + System.DateTime.Now.ToString("yy_MM_dd_HH_mm_ss");
 			Directory1 = subDirectoryClear + "/";
 		}
 		else if (coloringPage.CurrentType ==  ColoringPageTypes.LoadedClearPage)
@@ -298,10 +298,10 @@ public class SaveLoad : MonoBehaviour {
 		fullCamera.gameObject.SetActive(true);
 		fullCamera.Render();
 
-		savingTextureClean.ReadPixels(CanvasRectangle, 0,0,false);
-		savingTextureClean.Apply();
+		savingTextureFull.ReadPixels(CanvasRectangle, 0,0,false);
+		savingTextureFull.Apply();
 		
-		fullCamera.gameObject.SetActive(true);
+		fullCamera.gameObject.SetActive(false);
 	}
 	
 		
@@ -480,7 +480,7 @@ public class SaveLoad : MonoBehaviour {
 		
 		if (extention != null)
 		{
-			Stream stream = UnifiedIO.File.GetReadStream(locationname + extention);
+			using Stream stream = UnifiedIO.File.GetReadStream(locationname + extention);
 			if (extention == ".xml")
 			{
 				XmlSerializer s = new XmlSerializer(stampObjecten.GetType());

@@ -127,11 +127,11 @@ public class StampDrawer : MonoBehaviour, IDrawer {
 
 	public void DrawEnd() {
 
-		// A stamp dropped below the canvas is only hidden and never goes on the undo stack. A kept
+		// A stamp dropped below the canvas is destroyed and never goes on the undo stack. A kept
 		// stamp is pushed as a create action.
 		if (currentStamp.transform.localPosition.y < canvasRenderer.bounds.min.y)
         {
-            currentStamp.SetActive(false);
+            Destroy(currentStamp);
 		}
 
 		else

@@ -27,18 +27,36 @@ public class JobTests
     public void IndexListsThePagesThenTheSavedThumbnails()
     {
         using TestGame game = new TestGame();
-        game.Run("frames 40", "click Canvas/Page Coloring.ShowClearCanvas", "down 100 200", "move 150 250", "up",
-            "click Managers WindowManager.CanvasToIndex");
+        string[] blankPage = { "click Canvas/Page Coloring.ShowClearCanvas", "down 100 200", "move 150 250", "up",
+            "click Managers WindowManager.CanvasToIndex" };
+        game.Run("frames 40");
+        game.Run(blankPage);
+        // A second blank page saved a second later, most often in the same minute, keeps files of its own.
+        System.Threading.Thread.Sleep(1000);
+        game.Run(blankPage);
         game.Restart();
         game.Run("frames 10");
         Assert.False(GameObject.Find("IndexScreen").transform.Find("ScrollBox").gameObject.activeSelf);
         game.Run("frames 40");
         Transform panel = GameObject.Find("ClearColoringpagePanel").transform;
-        Assert.Equal(2, panel.childCount);
+        Assert.Equal(3, panel.childCount);
         Assert.True(panel.GetChild(0).GetComponent<ColoringPageThumbnail>().isClearDrawing);
         Assert.StartsWith("coloring_", panel.GetChild(0).GetComponent<ColoringPageThumbnail>().ColoringPageName);
-        Assert.Equal("aFast-Cars_1", panel.GetChild(1).GetComponent<ColoringPageThumbnail>().ColoringPageName);
+        Assert.Equal("aFast-Cars_1", panel.GetChild(2).GetComponent<ColoringPageThumbnail>().ColoringPageName);
         Assert.False(GameObject.Find("IndexScreen").transform.Find("LoadingIndicator").gameObject.activeSelf);
+
+        // A page name with no resource before the page, and a saved blank page under the page's name,
+        // which takes the page's place in the list.
+        string saved = panel.GetChild(0).GetComponent<ColoringPageThumbnail>().ColoringPageName;
+        foreach (string file in Directory.GetFiles(Path.Combine(game.Data, "clear"), saved + "*"))
+            File.Move(file, file.Replace(saved, "aFast-Cars_1"));
+        string[] order = ColoringPageOrder.sortedColoringPages;
+        ColoringPageOrder.sortedColoringPages = new[] { "NoSuchPage", "aFast-Cars_1" };
+        try { game.Restart(); game.Run("frames 40"); }
+        finally { ColoringPageOrder.sortedColoringPages = order; }
+        panel = GameObject.Find("ClearColoringpagePanel").transform;
+        Assert.Equal(2, panel.childCount);
+        Assert.True(TestGame.Get<InitColoringpageIndex>().ColoringThumbNails["aFast-Cars_1"].GetComponent<ColoringPageThumbnail>().isClearDrawing);
     }
 
     [Fact]
@@ -51,6 +69,10 @@ public class JobTests
         Color32 pixel = game.PixelOnScreen(60, 300);
         Assert.Equal((0, 0, 255), (pixel.r, pixel.g, pixel.b));
         Assert.True(TestGame.Get<DrawerMain>().BoolSaveNecessary);
+        // Opening a page again lets the old page's texture go.
+        Texture2D first = GameObject.Find("Page").GetComponent<SpriteRenderer>().sprite.texture;
+        game.OpenFirstPage();
+        Assert.True(first == null);
     }
 
     [Fact]
@@ -60,6 +82,11 @@ public class JobTests
         game.Run("frames 40", "click Canvas/Page Coloring.ShowClearCanvas");
         game.Run("down 50 200", "move 80 220", "move 120 230", "move 160 250", "up", "down 60 300", "up");
         game.Run("down 60 60", "move 100 60", "move 140 60", "up");
+        // A long stroke, round and round, fills its 800 points and then takes no more.
+        game.Run("down 120 260");
+        game.Run(Enumerable.Range(1, 420).Select(k => $"move {120 + 80 * System.Math.Cos(k / 6.0):0} {260 + 80 * System.Math.Sin(k / 6.0):0}").ToArray());
+        game.Run("up");
+        Assert.DoesNotContain("Exception", game.Output);
         Assert.NotNull(GameObject.Find("Vector MyLineSolid-0"));
         Assert.NotNull(GameObject.Find("Vector MyLineSolid-1"));
         Assert.Equal(Color.red, (Color)game.PixelOnScreen(80, 220));
@@ -129,7 +156,10 @@ public class JobTests
         using TestGame game = new TestGame();
         game.OpenFirstPage();
         game.Run("click Drawer DrawerMain.SetColor ColorBar/green", "down 120 260", "up",
-            "click Drawer DrawerMain.SelectDrawer Stamp", "down 100 300", "up", "click Managers WindowManager.CanvasToIndex");
+            "click Drawer DrawerMain.SelectDrawer Stamp", "down 100 300", "up", "click Managers SaveLoad.fetchTextureFull");
+        // The full picture of the canvas (y 124 up) goes into its own texture.
+        Assert.Equal((0, 255, 0), Rgb(TestGame.Get<SaveLoad>().savingTextureFull.GetPixels32()[36 * 240 + 200]));
+        game.Run("click Managers WindowManager.CanvasToIndex");
         Assert.True(File.Exists(Path.Combine(game.Data, "aFast-Cars_1_clean.png")));
         game.Restart();
         game.OpenFirstPage();

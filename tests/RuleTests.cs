@@ -74,6 +74,10 @@ public class RuleTests
         SettingsIni.iniSettings.popup_at_back_to_index = "NoAdsPromo";
         PopupManager.instance.handlePromoPopupMoment(PromoMoment.BackToCanvas);
         Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
+        // Start 6 is a promo start, but the last promo showed moments ago, in the run before.
+        game.Restart();
+        game.Run("frames 1");
+        Assert.Equal(PopupType.none, PopupScreen.CurrentlyOpenPopup);
 
         // A promo start, but without a connection there are no ads and so no promos.
         PlayerPrefs.SetInt("startnumber", 3);
