@@ -291,8 +291,8 @@ public class FillDrawer : MonoBehaviour, IDrawer {
 		
 		// Sprite pivot is the centre, so the position is the box origin plus half its size; the
 		// 0.6 offset lines the sprite up horizontally.
-		fillObjects[fillObjects.Count - 1].transform.position = new Vector3(Mathf.Round(minX + ((int)(objectWidth / 2))) + 0.6f,
-				Mathf.Round((canvasRenderer.bounds.min.y + (int)minY + (int)(objectHeight / 2))), 0);
+		fillObjects[fillObjects.Count - 1].transform.position = new Vector3(Mathf.Round(minX + (objectWidth / 2)) + 0.6f,
+				Mathf.Round((canvasRenderer.bounds.min.y + minY + (objectHeight / 2))), 0);
 		fillTexture = new Texture2D(objectWidth, objectHeight, TextureFormat.RGBA32, false);
 		
 

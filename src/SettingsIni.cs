@@ -158,7 +158,7 @@ public class SettingsIni : MonoBehaviour {
 			result = (T)serializer.Deserialize (XmlReader.Create (reader, settings));
 		} finally {
 			if (reader != null)
-				((IDisposable)reader).Dispose ();
+				reader.Dispose ();
 		}
 		
 		return result;
