@@ -276,10 +276,10 @@ public class AdvertisingManager : MonoBehaviour
 
 
         if (result.IsSucceeded) {
-            MobileNativeMessage popup = new MobileNativeMessage(SettingsLocale.restorePopupTitle, SettingsLocale.restorePopupSucces);
+            new MobileNativeMessage(SettingsLocale.restorePopupTitle, SettingsLocale.restorePopupSucces);
 
         } else {
-            MobileNativeMessage popup = new MobileNativeMessage(SettingsLocale.restorePopupTitle, SettingsLocale.restoreFailed);
+            new MobileNativeMessage(SettingsLocale.restorePopupTitle, SettingsLocale.restoreFailed);
         }
     }
 

@@ -25,8 +25,8 @@ public class PushNotifier : MonoBehaviour
 		// Schedules reminders at most once per run. The delays are in seconds: 86400 is one day
 		// and 604800 is seven days.
 		if (!NotificationsScheduled && Application.platform == RuntimePlatform.Android) {
-			int ID1 = SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(SettingsTheme.AppName, SettingsLocale.PushText1, 86400);
-			int ID2 = SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(SettingsTheme.AppName, SettingsLocale.PushText2, 604800);
+			SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(SettingsTheme.AppName, SettingsLocale.PushText1, 86400);
+			SA_Singleton<UM_NotificationController>.instance.ScheduleLocalNotification(SettingsTheme.AppName, SettingsLocale.PushText2, 604800);
 			NotificationsScheduled = true;	
 		}
 	}	

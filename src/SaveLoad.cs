@@ -436,7 +436,6 @@ public class SaveLoad : MonoBehaviour {
 		List<StampSaveObject> stampObjecten = new List<StampSaveObject>();
 		stampObjecten.Clear();
 		
-		int newI = 0;
 		GameObject[] templist = GameObject.FindGameObjectsWithTag("StampObject");
 		foreach (GameObject oldObject in templist)
 		{
@@ -451,7 +450,6 @@ public class SaveLoad : MonoBehaviour {
 				oldSprite.transform.GetComponent<SpriteRenderer>().sprite.name, 
 				oldSprite.transform.GetComponent<SpriteRenderer>().sortingOrder
 			));
-			newI++;
 		}
 		
 		// now save objecten to disk
