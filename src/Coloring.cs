@@ -230,8 +230,8 @@ public class Coloring : MonoBehaviour
 	/// </summary>
 	public void ScanForFloodfill() {
 		readingColors = readingTexture.GetPixels32();
-		int bottomOffSet = readingColors.Length-canvasWidth;
-		int leftOffSet = canvasWidth-1;
+		int lastRowOffset = readingColors.Length-canvasWidth;
+		int lastColumnOffset = canvasWidth-1;
 		int totSize = readingColors.Length;
 		
 		for (int i = 0; i < totSize; i++)
@@ -245,7 +245,7 @@ public class Coloring : MonoBehaviour
 		for (int i = 0; i < canvasWidth; i++)
 		{
 			boolReadingColor[i] = true;
-			boolReadingColor[i + bottomOffSet] = true;
+			boolReadingColor[i + lastRowOffset] = true;
 		}
 
 		// Sets the first and last columns as walls so the fill cannot wrap from one row into the
@@ -253,7 +253,7 @@ public class Coloring : MonoBehaviour
 		for (int i = 0; i < totSize; i += canvasWidth)
 		{
 			boolReadingColor[i] = true;
-			boolReadingColor[i + leftOffSet] = true;
+			boolReadingColor[i + lastColumnOffset] = true;
 		}
 		
 		

@@ -34,29 +34,29 @@ public class InitStamps : MonoBehaviour {
 		UnityEngine.Object[] CommonObjects = Resources.LoadAll("Stampsheet/Common");
 
 		// Theme objects first, then common ones, in one array.
-		UnityEngine.Object[] dirInfoFiles = new UnityEngine.Object[CommonObjects.Length + ThemeObjects.Length];
+		UnityEngine.Object[] stampObjects = new UnityEngine.Object[CommonObjects.Length + ThemeObjects.Length];
 
 		for (int i = 0; i <= ThemeObjects.Length - 1; i++) {
-			dirInfoFiles[i] = ThemeObjects[i];
+			stampObjects[i] = ThemeObjects[i];
 		}
 
 		for (int i = 0; i <= CommonObjects.Length - 1; i++) {
-			dirInfoFiles[i + ThemeObjects.Length] = CommonObjects[i];
+			stampObjects[i + ThemeObjects.Length] = CommonObjects[i];
 		}
 
 		Sprite currentSprite;
 
 		// Widens the panel to 0.8 panel heights per loaded object. Objects that are not sprites
 		// also count.
-		StampsPanel.GetComponent<RectTransform>().offsetMax = new Vector2(dirInfoFiles.GetLength(0) * StampsPanel.GetComponent<RectTransform>().rect.height * .8f, StampsPanel.GetComponent<RectTransform>().rect.height);
+		StampsPanel.GetComponent<RectTransform>().offsetMax = new Vector2(stampObjects.GetLength(0) * StampsPanel.GetComponent<RectTransform>().rect.height * .8f, StampsPanel.GetComponent<RectTransform>().rect.height);
 
 		for (int j = 0; j < Stamporder.sortedStamps.Length; j++) {
-			foreach (UnityEngine.Object dirInfoFile in dirInfoFiles) {
-				if (dirInfoFile.GetType() == typeof (Sprite) && dirInfoFile.name == Stamporder.sortedStamps[j]) {
+			foreach (UnityEngine.Object stampObject in stampObjects) {
+				if (stampObject.GetType() == typeof (Sprite) && stampObject.name == Stamporder.sortedStamps[j]) {
 					GameObject newItem;
 					newItem = (GameObject)Instantiate (StampButtonTemplate);
-					newItem.name = dirInfoFile.name;
-					currentSprite = dirInfoFile as Sprite;
+					newItem.name = stampObject.name;
+					currentSprite = stampObject as Sprite;
 
 					newItem.GetComponent<UnityEngine.UI.Image> ().sprite = currentSprite;
 					newItem.transform.parent = StampsPanel.transform;
@@ -72,12 +72,12 @@ public class InitStamps : MonoBehaviour {
 		}
 
 		// The second pass skips names already placed, so each stamp appears once.
-		foreach (UnityEngine.Object dirInfoFile in dirInfoFiles) {
-			if (dirInfoFile.GetType() == typeof (Sprite) && !loadedStamps.ContainsKey(dirInfoFile.name)) {
+		foreach (UnityEngine.Object stampObject in stampObjects) {
+			if (stampObject.GetType() == typeof (Sprite) && !loadedStamps.ContainsKey(stampObject.name)) {
 				GameObject newItem;
 				newItem = (GameObject)Instantiate (StampButtonTemplate);
-				newItem.name = dirInfoFile.name;
-				currentSprite = dirInfoFile as Sprite;
+				newItem.name = stampObject.name;
+				currentSprite = stampObject as Sprite;
 
 				newItem.GetComponent<UnityEngine.UI.Image> ().sprite = currentSprite;
 				newItem.transform.parent = StampsPanel.transform;

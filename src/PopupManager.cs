@@ -76,12 +76,12 @@ public class PopupManager: MonoBehaviour
 			
 		// Every PopupScreen must have a distinct Type; a duplicate makes Dictionary.Add throw and
 		// stops the rest of Start.
-		PopupScreen[] ps = FindObjectsOfType(typeof(PopupScreen)) as PopupScreen[];
-		foreach (PopupScreen p in ps) {
+		PopupScreen[] popupScreens = FindObjectsOfType(typeof(PopupScreen)) as PopupScreen[];
+		foreach (PopupScreen p in popupScreens) {
 			AllPopupScreens.Add(p.Type, p);
 		}
-		PromoPopupScreen[] ppts = FindObjectsOfType(typeof(PromoPopupScreen)) as PromoPopupScreen[];
-		foreach (PromoPopupScreen p in ppts) {
+		PromoPopupScreen[] promoScreens = FindObjectsOfType(typeof(PromoPopupScreen)) as PromoPopupScreen[];
+		foreach (PromoPopupScreen p in promoScreens) {
 			// Promos dismissed for good in earlier sessions are never offered, since
 			// PromoPopupScreen.Awake restores DontAsk before Start runs.
 			if (!p.DontAsk)
@@ -234,9 +234,9 @@ public class PopupManager: MonoBehaviour
 			for (int t = 0; t < arr.Length; t++)
 			{
 				rnd = UnityEngine.Random.Range(0, arr.Length);
-				string tempGO = arr[t];
+				string temp = arr[t];
 				arr[t] = arr[rnd];
-				arr[rnd] = tempGO;
+				arr[rnd] = temp;
 			}
 		}
 		// Takes the first name still in the promo list. An unknown name makes Enum.Parse throw,
@@ -292,9 +292,9 @@ public class PopupManager: MonoBehaviour
 			for (int t = 0; t < arr.Length; t++)
 			{
 				rnd = UnityEngine.Random.Range(0, arr.Length);
-				string tempGO = arr[t];
+				string temp = arr[t];
 				arr[t] = arr[rnd];
-				arr[rnd] = tempGO;
+				arr[rnd] = temp;
 			}
 		}
 		

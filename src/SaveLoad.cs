@@ -161,32 +161,32 @@ public class SaveLoad : MonoBehaviour {
         mainDrawer.BoolSaveNecessary = false;
 		
 		string ColoringpageName = string.Empty;
-		string Directory1 = string.Empty;
+		string directory = string.Empty;
 		// depending on the type we need a different name and maybe even another directory to save.
 		if (coloringPage.CurrentType ==  ColoringPageTypes.CleanColoringPage || coloringPage.CurrentType ==  ColoringPageTypes.LoadedColoringPage) 
 		{
 			ColoringpageName = coloringPage.Name;
-			Directory1 = string.Empty;
+			directory = string.Empty;
 		}
 		else if (coloringPage.CurrentType ==  ColoringPageTypes.CleanClearPage) 
 		{
 			// The name has second resolution, so new clear pages saved in the same minute keep
 			// files of their own.
 			ColoringpageName = "coloring_" + System.DateTime.Now.ToString("yy_MM_dd_HH_mm_ss");
-			Directory1 = subDirectoryClear + "/";
+			directory = subDirectoryClear + "/";
 		}
 		else if (coloringPage.CurrentType ==  ColoringPageTypes.LoadedClearPage)
 		{
 			ColoringpageName = coloringPage.Name;
-			Directory1 = subDirectoryClear + "/";
+			directory = subDirectoryClear + "/";
 		}
 		else 
 		{
 			return;
 		}
 		// now save the drawing as image and save it's stamps
-		SaveStamps( Directory1 + ColoringpageName + ".xml");
-		SaveDrawing(Directory1 + ColoringpageName );
+		SaveStamps( directory + ColoringpageName + ".xml");
+		SaveDrawing(directory + ColoringpageName );
 		
 		// and then we could be dealing with different types
 		// if this is the first drawing on the clean one, then we have to make the one of the clean drawer the one of the thumb
@@ -196,7 +196,7 @@ public class SaveLoad : MonoBehaviour {
 			// below follows the saved thumbnail.
 			Texture2D thumbTexture = new Texture2D( Mathf.RoundToInt(canvasSizeX/ThumbScaleFactor), Mathf.RoundToInt(canvasSizeY/ThumbScaleFactor), TextureFormat.RGB24, false);
 			coloringPage.CurrentThumbnailObject.transform.Find("ClearColoringpageImage").gameObject.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(thumbTexture, new Rect(0,0,thumbTexture.width,thumbTexture.height),new Vector2(0.5f,0.5f) );
-			thumbTexture.LoadImage(UnifiedIO.File.ReadBytes( Directory1 + ColoringpageName + "_total.png" ));
+			thumbTexture.LoadImage(UnifiedIO.File.ReadBytes( directory + ColoringpageName + "_total.png" ));
 			coloringPage.CurrentThumbnailObject.transform.Find("ClearColoringpageImage").gameObject.GetComponent<UnityEngine.UI.Image>().color = Color.white;
 			coloringPage.CurrentThumbnailObject.GetComponent<ColoringPageThumbnail>().IsColoredDrawing = true;
 			coloringPage.CurrentType = ColoringPageTypes.LoadedColoringPage;
@@ -223,7 +223,7 @@ public class SaveLoad : MonoBehaviour {
 		{
 			// Reloads into the texture the thumbnail sprite already shows, so the list updates in
 			// place.
-			coloringPage.CurrentThumbnailObject.transform.Find("ClearColoringpageImage").gameObject.GetComponent<UnityEngine.UI.Image>().sprite.texture.LoadImage(UnifiedIO.File.ReadBytes( Directory1 + ColoringpageName + "_total.png" ));
+			coloringPage.CurrentThumbnailObject.transform.Find("ClearColoringpageImage").gameObject.GetComponent<UnityEngine.UI.Image>().sprite.texture.LoadImage(UnifiedIO.File.ReadBytes( directory + ColoringpageName + "_total.png" ));
 		}
 		
 	}
@@ -236,7 +236,7 @@ public class SaveLoad : MonoBehaviour {
 		int thumbCanvasSizeY = Mathf.FloorToInt(canvasSizeY/3);
 		
 		Texture2D texture = new Texture2D(canvasSizeX,canvasSizeY,TextureFormat.RGB24, false);
-		Texture2D texture2 = new Texture2D(thumbCanvasSizeX, thumbCanvasSizeY, TextureFormat.RGB24, false);
+		Texture2D thumbTexture = new Texture2D(thumbCanvasSizeX, thumbCanvasSizeY, TextureFormat.RGB24, false);
 		
 		RenderTexture.active = renderTexture;
 		
@@ -258,21 +258,21 @@ public class SaveLoad : MonoBehaviour {
 		
 		fullCamera.gameObject.SetActive(false);
 		Color32[] colors = texture.GetPixels32();
-		Color32[] colors2 = new Color32[thumbCanvasSizeX*thumbCanvasSizeY];
+		Color32[] thumbColors = new Color32[thumbCanvasSizeX*thumbCanvasSizeY];
     	// Downscales by taking every third pixel in both directions, with no averaging. Thumb
     	// pixel (i, j) comes from source row 3i, column 3j.
     	for (int i=0; i < thumbCanvasSizeY; i++)
         	for (int j=0; j < thumbCanvasSizeX; j++)
-            		colors2[i*thumbCanvasSizeX+j] = colors[i*canvasSizeX*3 + j*3];		
+            		thumbColors[i*thumbCanvasSizeX+j] = colors[i*canvasSizeX*3 + j*3];		
 
-		texture2.SetPixels32(colors2);
-		texture2.Apply();
+		thumbTexture.SetPixels32(thumbColors);
+		thumbTexture.Apply();
 		// save total drawings to file
-		UnifiedIO.File.WriteBytes( directoryFileName + "_total.png", texture2.EncodeToPNG());
+		UnifiedIO.File.WriteBytes( directoryFileName + "_total.png", thumbTexture.EncodeToPNG());
 
 		// finally destroy the data
 		UnityEngine.Object.DestroyImmediate(texture);
-		UnityEngine.Object.DestroyImmediate(texture2);
+		UnityEngine.Object.DestroyImmediate(thumbTexture);
 		// The full-size textures are large, so they are destroyed at once instead of waiting for
 		// the garbage collector.
 		GC.Collect();
@@ -437,18 +437,18 @@ public class SaveLoad : MonoBehaviour {
 		stampObjecten.Clear();
 		
 		GameObject[] templist = GameObject.FindGameObjectsWithTag("StampObject");
-		foreach (GameObject oldObject in templist)
+		foreach (GameObject stampObject in templist)
 		{
-			Transform oldSprite = oldObject.gameObject.transform;
+			Transform stampTransform = stampObject.gameObject.transform;
 			
 			
 			stampObjecten.Add(new StampSaveObject(
-				oldSprite.position.x, 
-				oldSprite.position.y,
-				oldSprite.localScale.x, 
-				oldSprite.localScale.y, 
-				oldSprite.transform.GetComponent<SpriteRenderer>().sprite.name, 
-				oldSprite.transform.GetComponent<SpriteRenderer>().sortingOrder
+				stampTransform.position.x, 
+				stampTransform.position.y,
+				stampTransform.localScale.x, 
+				stampTransform.localScale.y, 
+				stampTransform.transform.GetComponent<SpriteRenderer>().sprite.name, 
+				stampTransform.transform.GetComponent<SpriteRenderer>().sortingOrder
 			));
 		}
 		
